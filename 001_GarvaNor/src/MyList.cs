@@ -91,7 +91,7 @@ namespace GarvaNor
             }
             catch(Exception ex)
             {
-                Common.Common._Log.WriteLog(LogLevel.DEBUG, "[WishItem] LoadMyListXML() ex : " + ex);
+                Common.Common._Log.WriteLog(LogLevel.ENUM_Info, "[WishItem] LoadMyListXML() ex : " + ex);
                 throw ex;
             }
         }
@@ -113,7 +113,7 @@ namespace GarvaNor
             }
             catch(Exception ex)
             {
-                Common.Common._Log.WriteLog(LogLevel.DEBUG, "[WishItem] SaveMyListXML() ex : " + ex);
+                Common.Common._Log.WriteLog(LogLevel.ENUM_Info, "[WishItem] SaveMyListXML() ex : " + ex);
             }
         }
 
@@ -199,10 +199,10 @@ namespace GarvaNor
         public async Task UpdatePrice()
         {
             // 마켓 정보 체크
-            Common.Common._Log.WriteLog(LogLevel.DEBUG, "[MyListStatus] UpdatePrice() Start");
-            Common.Common._Log.WriteLog(LogLevel.DEBUG, "[MyListStatus] UpdatePrice() Market : " + _instance.market);
+            Common.Common._Log.WriteLog(LogLevel.ENUM_Info, "[MyListStatus] UpdatePrice() Start");
+            Common.Common._Log.WriteLog(LogLevel.ENUM_Info, "[MyListStatus] UpdatePrice() Market : " + _instance.market);
             CheckMarketChange();
-            Common.Common._Log.WriteLog(LogLevel.DEBUG, "[MyListStatus] UpdatePrice() Market : " + _instance.market);
+            Common.Common._Log.WriteLog(LogLevel.ENUM_Info, "[MyListStatus] UpdatePrice() Market : " + _instance.market);
 
             JsonObject jobj;
             foreach (WishItem pID in applicationList)
@@ -251,7 +251,7 @@ namespace GarvaNor
                 }
                 catch (Exception ex)
                 {
-                    Common.Common._Log.WriteLog(LogLevel.ERROR, "UpdatePrice() ex : " + ex.Message);
+                    Common.Common._Log.WriteLog(LogLevel.ENUM_Error, "UpdatePrice() ex : " + ex.Message);
                 }
             }
 

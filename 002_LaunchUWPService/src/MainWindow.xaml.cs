@@ -31,12 +31,12 @@ namespace LaunchUWPService
         public void SetDebugLogPath()
         {
             _Log = new Log(Environment.GetEnvironmentVariable("PROGRAMDATA") + @"\OEM\Alririo Collection\log.txt", false);
-            _Log.WriteLog(LogLevel.Information, "[SetDebugLogPath] Log Start.");
+            _Log.WriteLog(LogLevel.ENUM_Info, "[SetDebugLogPath] Log Start.");
         }
 
         private async Task CallService()
         {
-            _Log.WriteLog(LogLevel.Information, "[CallService] Start.");
+            _Log.WriteLog(LogLevel.ENUM_Info, "[CallService] Start.");
 
             AppServiceConnection conn = new AppServiceConnection();
             conn.AppServiceName = "AlririoCollection.Service";
@@ -44,12 +44,12 @@ namespace LaunchUWPService
             Console.WriteLine("Connect Start");
             if (conn.OpenAsync().AsTask().Result != AppServiceConnectionStatus.Success)
             {
-                _Log.WriteLog(LogLevel.Information, "[CallService] AppServiceConnectionStatus Fail.");
+                _Log.WriteLog(LogLevel.ENUM_Info, "[CallService] AppServiceConnectionStatus Fail.");
                 Console.WriteLine("Fail to connect");
                 return;
             }
             Console.WriteLine("CallService() connectService");
-            _Log.WriteLog(LogLevel.Information, "[CallService] connectService");
+            _Log.WriteLog(LogLevel.ENUM_Info, "[CallService] connectService");
             ValueSet message = new ValueSet();
             message.Add("Command", "register_bg_task");
             AppServiceResponse response = await (conn.SendMessageAsync(message));
@@ -57,7 +57,7 @@ namespace LaunchUWPService
 
             if (response.Status == AppServiceResponseStatus.Success)
             {
-                _Log.WriteLog(LogLevel.Information, "[CallService] AppServiceResponseStatus.Success");
+                _Log.WriteLog(LogLevel.ENUM_Info, "[CallService] AppServiceResponseStatus.Success");
                 Console.WriteLine(response.Status.ToString());
             }
             Console.WriteLine("CallService() end");

@@ -1,0 +1,8 @@
+namespace GarvaNor
+{
+    public enum MyListStatus
+    {
+        LIKE,
+        DISLIKE
+    }
+}

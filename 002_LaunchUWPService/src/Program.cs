@@ -1,0 +1,13 @@
+using System;
+
+namespace LaunchUWPService
+{
+    class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            new MainWindow();
+        }
+    }
+}
