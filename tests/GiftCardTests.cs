@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using GarvaNor;
 using Xunit;
@@ -18,7 +19,7 @@ namespace Tests
         static string Card(string id, DateTime start, DateTime end, string tags = "")
         {
             return "<Card><ID>" + id + "</ID><Image/><Name/><Title/><Description/><LinkText/><Link/>"
-                + "<StartDate>" + start.ToString("yyyy-MM-dd") + "</StartDate><EndDate>" + end.ToString("yyyy-MM-dd") + "</EndDate>"
+                + "<StartDate>" + start.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "</StartDate><EndDate>" + end.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "</EndDate>"
                 + "<ToastTimeStamp/><ToastTitle/><ToastDescription/><SpecialTagOnly>" + tags + "</SpecialTagOnly></Card>";
         }
 
@@ -26,10 +27,14 @@ namespace Tests
         public void LoadKeepsOnlyTheCardsOfToday()
         {
             DateTime today = DateTime.Today;
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            // the card dates are read alike under a culture with another calendar
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
             GiftCard._Instance.LoadGiftCardXML(GiftCardFile(
                 Card("NOW", today, today, "<Tag>Gamer</Tag><Tag>Student</Tag>"),
                 Card("ENDED", today.AddDays(-9), today.AddDays(-1)),
                 Card("LATER", today.AddDays(1), today.AddDays(9))));
+            CultureInfo.CurrentCulture = culture;
 
             GiftCard.GiftCardContent card = Assert.Single(GiftCard._Instance.GetGiftCardList());
             Assert.Equal("NOW", card.id);
@@ -65,8 +70,12 @@ namespace Tests
             toast.GiftCardToastUnSentList = new List<GiftCardToast.GiftCardToastContent> { new GiftCardToast.GiftCardToastContent("UNSENT", popupTime, "12/24/2026", "Title", "Description") };
             string path = Path.GetTempFileName();
 
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            // the popup time is read back alike under a culture with another calendar
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
             toast.SaveGiftCardToastXML(path);
             toast.LoadGiftCardToastXML(path);
+            CultureInfo.CurrentCulture = culture;
 
             Assert.True(toast.ContainIdInSentList("SENT"));
             Assert.False(toast.ContainIdInSentList("UNSENT"));

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -12,6 +13,7 @@ namespace Tests
     public class MyListTests : IDisposable
     {
         private Process catalog;
+        private CultureInfo culture = CultureInfo.CurrentCulture;
 
         public MyListTests()
         {
@@ -22,6 +24,7 @@ namespace Tests
 
         public void Dispose()
         {
+            CultureInfo.CurrentCulture = culture;
             if (catalog != null)
             {
                 catalog.Kill();
@@ -79,6 +82,8 @@ namespace Tests
         public void UpdatePriceKeepsLowestAndCurrentPrice()
         {
             Example.Program.SetDefaultInputLanguage("en-US");
+            // the catalog's prices are read alike where the decimal separator is a comma
+            CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
             string products = StartCatalog("{\"APP\":{\"ListPrice\":4.5,\"MSRP\":6}}");
             MyList.Instance.AddApplication("APP");
             MyList.Instance.AddApplication("UNKNOWN");

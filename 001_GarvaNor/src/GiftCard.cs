@@ -123,8 +123,8 @@ namespace GarvaNor
                 foreach (XElement card in xml.Root.Elements("Card"))
                 {
                     // specify the date range
-                    DateTime StartDate = Convert.ToDateTime(card.Element("StartDate").Value);
-                    DateTime EndDate = Convert.ToDateTime(card.Element("EndDate").Value);
+                    DateTime StartDate = Convert.ToDateTime(card.Element("StartDate").Value, new System.Globalization.CultureInfo("en-US"));
+                    DateTime EndDate = Convert.ToDateTime(card.Element("EndDate").Value, new System.Globalization.CultureInfo("en-US"));
                     if ((DateTime.Today - StartDate).TotalHours >= 0 && (EndDate - DateTime.Today).TotalHours >= 0)
                     {
                         List<string> specialTagOnly = card.Element("SpecialTagOnly").Elements().ToList().Select(i => i.Value).ToList();

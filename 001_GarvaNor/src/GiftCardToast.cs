@@ -112,7 +112,7 @@ namespace GarvaNor
                 {
                     var notification = new XElement("Notification");
                     notification.Add(new XElement("ID", item.id));
-                    notification.Add(new XElement("PopupTime", item.popupTime.ToString("yyyy-MM-dd HH:mm:ss")));
+                    notification.Add(new XElement("PopupTime", item.popupTime.ToString("yyyy-MM-dd HH:mm:ss", new System.Globalization.CultureInfo("en-US"))));
                     notification.Add(new XElement("ToastTimeStamp", item.toastTimeStamp));
                     notification.Add(new XElement("ToastTitle", item.toastTitle));
                     notification.Add(new XElement("ToastDescription", item.toastDescription));

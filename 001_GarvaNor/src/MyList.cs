@@ -216,7 +216,7 @@ namespace GarvaNor
 
                         string listPrice = jobj.GetNamedObject("Product").GetNamedArray("DisplaySkuAvailabilities").GetObjectAt(0).GetNamedArray("Availabilities").GetObjectAt(0).GetNamedObject("OrderManagementData").GetNamedObject("Price").GetNamedValue("ListPrice").ToString();
                         string lowestPrice = jobj.GetNamedObject("Product").GetNamedArray("DisplaySkuAvailabilities").GetObjectAt(0).GetNamedArray("Availabilities").GetObjectAt(0).GetNamedObject("OrderManagementData").GetNamedObject("Price").GetNamedValue("MSRP").ToString();
-                        double price = (double.Parse(listPrice) < double.Parse(lowestPrice)) ? double.Parse(listPrice) : double.Parse(lowestPrice);
+                        double price = (double.Parse(listPrice, System.Globalization.CultureInfo.InvariantCulture) < double.Parse(lowestPrice, System.Globalization.CultureInfo.InvariantCulture)) ? double.Parse(listPrice, System.Globalization.CultureInfo.InvariantCulture) : double.Parse(lowestPrice, System.Globalization.CultureInfo.InvariantCulture);
 
                         if (pID.lowestPrice == -1)
                         {
