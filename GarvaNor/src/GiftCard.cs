@@ -8,7 +8,7 @@ namespace GarvaNor
 {
     public class GiftCard
     {
-        private int GiftCardCount = -1;
+        private int GiftCardIndex = -1;
         private string version;
 
         public List<GiftCardContent> GiftCardTableList = new List<GiftCardContent>();
@@ -69,13 +69,13 @@ namespace GarvaNor
                 return null;
             }
 
-            GiftCardCount++;
-            if (GiftCardCount >= GiftCardTableList.Count)
+            GiftCardIndex++;
+            if (GiftCardIndex >= GiftCardTableList.Count)
             {
-                GiftCardCount = 0;
+                GiftCardIndex = 0;
             }
 
-            return GiftCardTableList[GiftCardCount];
+            return GiftCardTableList[GiftCardIndex];
         }
 
         public GiftCardContent Previous()
@@ -85,12 +85,12 @@ namespace GarvaNor
                 return null;
             }
 
-            GiftCardCount--;
-            if (GiftCardCount < 0)
+            GiftCardIndex--;
+            if (GiftCardIndex < 0)
             {
-                GiftCardCount = GiftCardTableList.Count - 1;
+                GiftCardIndex = GiftCardTableList.Count - 1;
             }
-            return GiftCardTableList[GiftCardCount];
+            return GiftCardTableList[GiftCardIndex];
         }
 
         public int GetGiftCardCount()
@@ -105,7 +105,7 @@ namespace GarvaNor
 
         public void LoadGiftCardXML(string path)
         {
-            GiftCardCount = -1;
+            GiftCardIndex = -1;
             version = null;
             GiftCardTableList = new List<GiftCardContent>();
 

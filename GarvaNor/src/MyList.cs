@@ -205,46 +205,46 @@ namespace GarvaNor
             Common.Common._Log.WriteLog(LogLevel.ENUM_Info, "[MyListStatus] UpdatePrice() Market : " + _instance.market);
 
             JsonObject jobj;
-            foreach (WishItem pID in applicationList)
+            foreach (WishItem item in applicationList)
             {
                 try
                 {
-                    string result = await GetMicrosoftProductsData(pID.productID, GetMarket().Substring(3, 2), GetMarket().Substring(0, 2));
+                    string result = await GetMicrosoftProductsData(item.productID, GetMarket().Substring(3, 2), GetMarket().Substring(0, 2));
                     jobj = JsonValue.Parse(result).GetObject();
                     if (jobj.ContainsKey("Product"))
                     {
 
                         string listPrice = jobj.GetNamedObject("Product").GetNamedArray("DisplaySkuAvailabilities").GetObjectAt(0).GetNamedArray("Availabilities").GetObjectAt(0).GetNamedObject("OrderManagementData").GetNamedObject("Price").GetNamedValue("ListPrice").ToString();
-                        string lowestPrice = jobj.GetNamedObject("Product").GetNamedArray("DisplaySkuAvailabilities").GetObjectAt(0).GetNamedArray("Availabilities").GetObjectAt(0).GetNamedObject("OrderManagementData").GetNamedObject("Price").GetNamedValue("MSRP").ToString();
-                        double price = (double.Parse(listPrice, System.Globalization.CultureInfo.InvariantCulture) < double.Parse(lowestPrice, System.Globalization.CultureInfo.InvariantCulture)) ? double.Parse(listPrice, System.Globalization.CultureInfo.InvariantCulture) : double.Parse(lowestPrice, System.Globalization.CultureInfo.InvariantCulture);
+                        string msrp = jobj.GetNamedObject("Product").GetNamedArray("DisplaySkuAvailabilities").GetObjectAt(0).GetNamedArray("Availabilities").GetObjectAt(0).GetNamedObject("OrderManagementData").GetNamedObject("Price").GetNamedValue("MSRP").ToString();
+                        double price = (double.Parse(listPrice, System.Globalization.CultureInfo.InvariantCulture) < double.Parse(msrp, System.Globalization.CultureInfo.InvariantCulture)) ? double.Parse(listPrice, System.Globalization.CultureInfo.InvariantCulture) : double.Parse(msrp, System.Globalization.CultureInfo.InvariantCulture);
 
-                        if (pID.lowestPrice == -1)
+                        if (item.lowestPrice == -1)
                         {
-                            pID.lowestPrice = price;
+                            item.lowestPrice = price;
                         }
                         else
                         {
-                            if (pID.currentPrice == -1)
+                            if (item.currentPrice == -1)
                             {
-                                pID.currentPrice = price;
+                                item.currentPrice = price;
                             }
                             else
                             {
-                                if (pID.lowestPrice > pID.currentPrice)
+                                if (item.lowestPrice > item.currentPrice)
                                 {
-                                    pID.lowestPrice = pID.currentPrice;
+                                    item.lowestPrice = item.currentPrice;
                                 }
-                                pID.currentPrice = price;
+                                item.currentPrice = price;
                             }
                         }
-                        if (pID.lowestPrice > pID.currentPrice &&
-                            pID.currentPrice != -1)
+                        if (item.lowestPrice > item.currentPrice &&
+                            item.currentPrice != -1)
                         {
-                            pID.needPushNotification = true;
+                            item.needPushNotification = true;
                         }
                         else
                         {
-                            pID.needPushNotification = false;
+                            item.needPushNotification = false;
                         }
 
                     }
