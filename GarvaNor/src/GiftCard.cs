@@ -127,7 +127,7 @@ namespace GarvaNor
                     DateTime EndDate = Convert.ToDateTime(card.Element("EndDate").Value, new System.Globalization.CultureInfo("en-US"));
                     if ((DateTime.Today - StartDate).TotalHours >= 0 && (EndDate - DateTime.Today).TotalHours >= 0)
                     {
-                        List<string> specialTagOnly = card.Element("SpecialTagOnly").Elements().ToList().Select(i => i.Value).ToList();
+                        List<string> specialTagOnly = card.Element("SpecialTagOnly").Elements().Select(i => i.Value).ToList();
                         _instance.AddGiftCard(card.Element("ID").Value,
                             card.Element("Image").Value,
                             card.Element("Name").Value,

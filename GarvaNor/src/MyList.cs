@@ -81,11 +81,11 @@ namespace GarvaNor
             {
                 applicationList = new List<WishItem>();
                 StorageFolder myListFolder = await StorageFolder.GetFolderFromPathAsync(Common.Common.appdataPath + @"\MyList");
-                StorageFile XMLFile = await myListFolder.GetFileAsync("MyList.xml");
+                StorageFile XMLFile = await myListFolder.GetFileAsync(MyXMLFILE);
                 IRandomAccessStream accessStream = await XMLFile.OpenAsync(FileAccessMode.ReadWrite);
                 Stream inStream = accessStream.GetInputStreamAt(0).AsStreamForRead();
                 XmlSerializer serializer = new XmlSerializer(typeof(MyList));
-                _instance = ((MyList)serializer.Deserialize(inStream));
+                _instance = (MyList)serializer.Deserialize(inStream);
                 accessStream.Dispose();
                 inStream.Dispose();
             }
@@ -105,7 +105,7 @@ namespace GarvaNor
                 IRandomAccessStream accessStream = await sampleFile.OpenAsync(FileAccessMode.ReadWrite);
                 IOutputStream outStream = accessStream.GetOutputStreamAt(0);
                 XmlSerializer serializer = new XmlSerializer(typeof(MyList));
-                serializer.Serialize(System.IO.WindowsRuntimeStreamExtensions.AsStreamForWrite(outStream), this);
+                serializer.Serialize(outStream.AsStreamForWrite(), this);
                 accessStream.Dispose();
                 await outStream.FlushAsync();
                 outStream.Dispose();
@@ -170,16 +170,14 @@ namespace GarvaNor
                     var responseStream = await response.Content.ReadAsStreamAsync();
                     int bytesRead;
                     List<byte> FinalBuffer = new List<byte>();
-                    int FinalBufferIndex = 0;
                     while ((bytesRead = await responseStream.ReadAsync(responseBuffer, 0, responseBuffer.Length)) != 0)
                     {
                         for (int i = 0; i < bytesRead; i++)
                         {
-                            FinalBufferIndex++;
                             FinalBuffer.Add(responseBuffer[i]);
                         }
                     }
-                    return Encoding.UTF8.GetString(FinalBuffer.ToArray(), 0, FinalBufferIndex);
+                    return Encoding.UTF8.GetString(FinalBuffer.ToArray());
                 }
                 catch (Exception)
                 {

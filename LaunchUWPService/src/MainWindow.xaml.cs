@@ -52,7 +52,7 @@ namespace LaunchUWPService
             _Log.WriteLog(LogLevel.ENUM_Info, "[CallService] connectService");
             ValueSet message = new ValueSet();
             message.Add("Command", "register_bg_task");
-            AppServiceResponse response = await (conn.SendMessageAsync(message));
+            AppServiceResponse response = await conn.SendMessageAsync(message);
             Thread.Sleep(5000);
 
             if (response.Status == AppServiceResponseStatus.Success)
